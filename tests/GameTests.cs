@@ -9,6 +9,7 @@ public class GameTests {
     readonly Example game = new Example();
 
     Vector3 Position(int player) => game.Players[player].transform.position;
+    float Facing(int player) => game.Players[player].transform.eulerAngles.y;
     Transform Camera(int player) => game.Players[player].transform.Find("Camera");
     Rect ViewRect(int player) => Camera(player).GetComponent<UnityEngine.Camera>().rect;
     bool IsDead(int player) => game.Players[player].GetComponent<PlayerController>().isDead();
@@ -54,7 +55,7 @@ public class GameTests {
         game.Step("Return");
         game.Step("Mouse_X=30");
         game.Step("Mouse_X=0 wait=2");
-        Assert.Equal(90, game.Players[0].transform.eulerAngles.y, 2);
+        Assert.Equal(90, Facing(0), 2);
         Vector3 start = Position(0);
         // The axis set in a frame's Update moves the player from the next FixedUpdate on.
         game.Step("VerticalArrows=1 wait=0.2");
@@ -78,10 +79,10 @@ public class GameTests {
         Vector3 held = Position(0);
         game.Step("wait=0.2");
         Near(held, Position(0));
-        Assert.Equal(30, game.Players[0].transform.eulerAngles.y, 2);
+        Assert.Equal(30, Facing(0), 2);
         game.Step("Mouse_X=0");
         game.Step("drop=0");
-        Assert.Equal(0, game.Players[0].transform.eulerAngles.y, 2);
+        Assert.Equal(0, Facing(0), 2);
         Vector3 landed = Position(0);
         game.Step("wait=0.2");
         Near(landed + new Vector3(0, 0, 5), Position(0));
