@@ -125,12 +125,13 @@ public class PlayerController : MonoBehaviour {
 
 
 		// Walking backward moves at three quarters of forward speed.
-		if (forwardAxis < 0) {
-			forwardAxis *= .75f;
+		float curForwardAxis = forwardAxis;
+		if (curForwardAxis < 0) {
+			curForwardAxis *= .75f;
 		}
 
 
-		Vector3 velocity = new Vector3 (lateralAxis, 0, forwardAxis);
+		Vector3 velocity = new Vector3 (lateralAxis, 0, curForwardAxis);
 		velocity = transform.TransformDirection (velocity) * walkSpeed;
 
 		if (jumping || !charController.isGrounded) {

@@ -131,6 +131,12 @@ public class PlayerManager : MonoBehaviour {
                 }
 
                 player.setInput(Input.GetAxis("VerticalArrows"), Input.GetAxis("HorizontalArrows"), Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
+            }else if(players[i].controllerType == PlayerMeta.WASD) {
+                if (Input.GetKeyDown(KeyCode.LeftShift)) {
+                    player.jump();
+                }
+
+                player.setInput(Input.GetAxis("VerticalWASD"), Input.GetAxis("HorizontalWASD"), Input.GetAxis("LookWASD"), Input.GetAxis("LookYWASD"));
             }
         }
 

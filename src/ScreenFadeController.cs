@@ -78,10 +78,7 @@ public class ScreenFadeController : MonoBehaviour {
     }
 
     public void FadeOutBlackOnDistance (float dist, float fullyFadedDist) {
-        float timePassed = 0;
-       
-            timePassed += Time.deltaTime;             
-            color.a = 1 - Mathf.Clamp01(timePassed);
+            color.a = 1 - Mathf.Clamp01(dist/fullyFadedDist);
             
             screenFaderIMG.color = color;
     }

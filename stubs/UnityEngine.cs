@@ -195,7 +195,7 @@ namespace UnityEngine {
         public static float time => frameCount * deltaTime;
     }
 
-    public enum KeyCode { Return, Space }
+    public enum KeyCode { Return, Space, LeftShift }
 
     /// <summary>The host fills keysDown for one frame and sets the axes.</summary>
     public static class Input {

@@ -50,16 +50,20 @@ public class GameTests {
         Near(end, Position(0));
     }
 
-    [Fact]
-    public void ArrowPlayerWalksAlongItsFacing() {
-        game.Step("Return");
-        game.Step("Mouse_X=30");
-        game.Step("Mouse_X=0 wait=2");
+    [Theory]
+    [InlineData("Return", "VerticalArrows", "Mouse_X", "Space")]
+    [InlineData("Space", "VerticalWASD", "LookWASD", "LeftShift")]
+    public void KeyboardPlayersWalkAlongTheirFacingAndJump(string join, string forward, string turn, string jump) {
+        game.Step(join);
+        game.Step($"{turn}=30");
+        game.Step($"{turn}=0 wait=2");
         Assert.Equal(90, Facing(0), 2);
         Vector3 start = Position(0);
         // The axis set in a frame's Update moves the player from the next FixedUpdate on.
-        game.Step("VerticalArrows=1 wait=0.2");
+        game.Step($"{forward}=1 wait=0.2");
         Near(start + new Vector3(4.5f, 0, 0), Position(0));
+        game.Step($"{forward}=0 {jump} wait=0.1");
+        Assert.True(Position(0).y > 0);
     }
 
     [Fact]
