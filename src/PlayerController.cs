@@ -77,7 +77,6 @@ public class PlayerController : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		CharacterController charController = GetComponent<CharacterController>();
 	}
 
 	void FixedUpdate() {
