@@ -11,7 +11,7 @@ public class OutOfBoundsFade : MonoBehaviour {
 	private bool isExit;
 	private bool ranOnce;
 
-	private Vector3 enterPos;
+	private Vector3 exitPos;
 	private Vector3 currentPos;
 	private float distance;
 
@@ -25,7 +25,7 @@ public class OutOfBoundsFade : MonoBehaviour {
 		// Once set, isExit stays true, so the fade keeps tracking distance.
 		if (isExit) {
 			currentPos = player.transform.position;
-			distance = (currentPos - enterPos).magnitude;	
+			distance = (currentPos - exitPos).magnitude;	
 			Debug.Log("distance = "+distance);
 			screenFadeController.FadeInBlackOnDistance(distance, fullyFadedDist);
 		}
@@ -35,7 +35,7 @@ public class OutOfBoundsFade : MonoBehaviour {
 		if (collided.transform.name == "Player") {
 			isExit = true;
 			// The fade is measured from where the player crossed out of this trigger.
-			enterPos = collided.transform.position;
+			exitPos = collided.transform.position;
 		}
 	}
 }
