@@ -78,8 +78,7 @@ public class ScreenFadeController : MonoBehaviour {
     }
 
     public void FadeOutBlackOnDistance (float dist, float fullyFadedDist) {
-            color.a = 1 - Mathf.Clamp01(dist/fullyFadedDist);
-            
-            screenFaderIMG.color = color;
+        color.a = 1 - Mathf.Clamp01(dist/fullyFadedDist);
+        screenFaderIMG.color = color;
     }
 }
